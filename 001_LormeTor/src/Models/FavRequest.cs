@@ -1,0 +1,9 @@
+using System;
+
+namespace LormeTor.Models
+{
+    public class FavRequest
+    {
+        public string Type { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace LormeTor.Models
+{
+    public class LocalHavalehRequest
+    {
+        public long HesabDest { get; set; }
+        public long HesabID { get; set; }
+        public int HesabType { get; set; }
+        public long Price { get; set; }
+        public string Description { get; set; }
+        public string HType { get; set; } = "HAVALEH_LOCAL";
+    }
+}
