@@ -1,5 +1,4 @@
 using LormeTor.Models;
-using LormeTor.ViewModel;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
