@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using BankServer;
 using System.Threading;
 using LormeTor.Droid;
 using Phone;
@@ -47,5 +50,35 @@ namespace LormeTor.Tests
         public void Tap(string text, int skip = 0) => Do("tap " + Number(text, skip));
 
         public void Type(string placeholder, string text) => Do("type " + Number("[entry: " + placeholder + "]") + " " + text);
+
+        public void LogIn(string user = "1001", string password = "1234")
+        {
+            Type("نام کاربری", user);
+            Type("کلمه عبور", password);
+            Tap("[button: تایید و ورود]");
+            WaitFor("== MainMenu");
+        }
+    }
+
+    /// <summary>The stand-in bank on a free loopback port, with fresh seed data for each test.</summary>
+    public static class TestBank
+    {
+        static Server server;
+
+        public static Bank Fresh()
+        {
+            string here = AppDomain.CurrentDomain.BaseDirectory;
+            if (server == null)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                string address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+                probe.Stop();
+                server = new Server(null, address, Path.Combine(here, "bank-key.xml"));
+                server.Start();
+                Environment.SetEnvironmentVariable("LORMETOR_SERVER", address);
+            }
+            return server.Bank = new Bank(Path.Combine(here, "bank.json")) { Out = TextWriter.Null };
+        }
     }
 }
