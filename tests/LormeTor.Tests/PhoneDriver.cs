@@ -58,6 +58,16 @@ namespace LormeTor.Tests
             Tap("[button: تایید و ورود]");
             WaitFor("== MainMenu");
         }
+
+        /// <summary>Waits for the Sign page's details, lets the bank's SMS fill the code in, and confirms.</summary>
+        public void SignWithSms(Bank bank)
+        {
+            WaitUntil(s => s.Contains("== Sign") && (s.Contains(" از حساب ") || s.Contains("درخواست رمز")), "the Sign page's details");
+            var sms = bank.Outbox.Last().Text;
+            Do("sms " + bank.SenderNumber + " " + sms);
+            WaitFor("[entry: کد امضا] " + sms.Substring(sms.IndexOf(": ") + 2));
+            Tap("[button: تایید اطلاعات]");
+        }
     }
 
     /// <summary>The stand-in bank on a free loopback port, with fresh seed data for each test.</summary>
