@@ -70,7 +70,7 @@ namespace LormeTor.Content_Pages
                     int to = 60;
                     try {
                         // A missing, empty or non-numeric TOUT keeps the 60 default.
-                        to = resp.jsonObject["TOUT"] != null && (string)resp.jsonObject["TOUT"] != "" ? Convert.ToInt32(resp.jsonObject["TOUT"].ToString()) : 60;
+                        to = resp.jsonObject["TOUT"] != null && (string)resp.jsonObject["TOUT"] != "" ? Convert.ToInt32((string)resp.jsonObject["TOUT"]) : 60;
                     }
                     catch { }
                     OTPView page1 = new OTPView((string)resp.jsonObject["OTP"], to);
