@@ -3,6 +3,29 @@ using Xunit;
 
 namespace LormeTor.Tests
 {
+    /// <summary>A local transfer of 1,000,000 from 100101 to 100201, ending on its receipt.</summary>
+    public static class Transfers
+    {
+        public static void Local(PhoneDriver phone, Bank bank, bool favourite = false)
+        {
+            phone.LogIn();
+            phone.Tap("[image: transfer.png]");
+            phone.Tap("[image: local.png]");
+            phone.WaitUntil(s => s.Contains("100101") && !s.Contains("(disabled)"), "the source accounts");
+            phone.Type("شماره حساب مقصد", "100201");
+            phone.Type("مبلغ", "1000000");
+            Assert.Contains("1,000,000", phone.Screen);
+            phone.Type("شرح", "اجاره");
+            phone.Tap("[button: تایید اطلاعات]");
+            phone.WaitFor("مریم احمدی");
+            if (favourite)
+                phone.Do("toggle " + phone.Number("[switch: off]"));
+            phone.Tap("[button: تایید اطلاعات ]");
+            phone.SignWithSms(bank);
+            phone.WaitFor("با موفقیت انجام شد");
+        }
+    }
+
     public class TransferTests
     {
         readonly Bank bank = TestBank.Fresh();
@@ -27,17 +50,10 @@ namespace LormeTor.Tests
         [Fact]
         public void LocalTransferSignsWithTheSmsAndMovesTheMoney()
         {
-            OpenForm("transfer.png", "local.png");
-            phone.Type("شماره حساب مقصد", "100201");
-            phone.Type("مبلغ", "1000000");
-            Assert.Contains("1,000,000", phone.Screen);
-            phone.Type("شرح", "اجاره");
-            phone.Tap("[button: تایید اطلاعات]");
-            phone.WaitFor("مریم احمدی");
-            phone.Tap("[button: تایید اطلاعات ]");
-            phone.SignWithSms(bank);
-            phone.WaitFor("با موفقیت انجام شد");
+            Transfers.Local(phone, bank);
             BalanceIs("84,000,000");
+            phone.Tap("[button: گردش حساب]");
+            phone.WaitFor("حواله داخلی به 100201");
         }
 
         [Fact]
