@@ -56,7 +56,7 @@ namespace BankServer
     /// <summary>An operation waiting for its sign code, and after signing the transfer it made.</summary>
     class Operation
     {
-        public string Type, TypeName, To, Description, Code, Date, Time;
+        public string Type, TypeName, To, Description, SignText, Code, Date, Time;
         public Customer Customer;
         public Account From, ToAccount;
         public Loan ToLoan;
@@ -128,7 +128,7 @@ namespace BankServer
                 case "VamHavalehRequest": return Ask(Check(c, data, "HAVALEH_VAM"));
                 case "GhabzPaymentRequest": return Ask(Check(c, data, "GHABZ"));
                 case "RequestOTPPass2": return Ask(OtpRequest(c, data));
-                case "GetSignInfo": var op = Pending(c, data); return Json(new { op.Description, SignType = op.Type });
+                case "GetSignInfo": var op = Pending(c, data); return Json(new { Description = op.SignText, SignType = op.Type });
                 case "SetSign": return SetSign(c, data);
                 case "GetTransferInfo": return Json(ToTransferInfo(Done(c, (long)data["HavalehID"])));
                 case "DisableCard": return DisableCard(c, data);
@@ -294,9 +294,9 @@ namespace BankServer
         {
             op.SignID = ++lastId;
             op.Code = random.Next(10000, 100000).ToString();
-            op.Description = op.Type == "OTP_PASS_2"
+            op.SignText = op.Type == "OTP_PASS_2"
                 ? "درخواست رمز یکبار مصرف کارت " + op.To
-                : op.TypeName + " مبلغ " + op.Price.ToString("N0") + " ريال از حساب " + op.From.HesabID + " به " + op.To + (op.Description.Length > 0 ? " - " + op.Description : "");
+                : op.TypeName + " مبلغ " + op.Price.ToString("N0") + " ريال از حساب " + op.From.HesabID + " به " + op.To ;
             pending[op.SignID] = op;
             Outbox.Add((op.Customer.Mobile, "کد امضای " + op.TypeName + ": " + op.Code));
             Out.WriteLine($"SMS to {op.Customer.Mobile} from {seed.SenderNumber}: {Outbox.Last().Text}");
