@@ -68,6 +68,14 @@ namespace LormeTor.Tests
             WaitFor("[entry: کد امضا] " + sms.Substring(sms.IndexOf(": ") + 2));
             Tap("[button: تایید اطلاعات]");
         }
+
+        /// <summary>Accepts the confirm page, signs, and waits for the successful receipt.</summary>
+        public void ConfirmAndSign(Bank bank)
+        {
+            Tap("[button: تایید اطلاعات ]");
+            SignWithSms(bank);
+            WaitFor("با موفقیت انجام شد");
+        }
     }
 
     /// <summary>The stand-in bank on a free loopback port, with fresh seed data for each test.</summary>

@@ -20,9 +20,7 @@ namespace LormeTor.Tests
             phone.WaitFor("مریم احمدی");
             if (favourite)
                 phone.Do("toggle " + phone.Number("[switch: off]"));
-            phone.Tap("[button: تایید اطلاعات ]");
-            phone.SignWithSms(bank);
-            phone.WaitFor("با موفقیت انجام شد");
+            phone.ConfirmAndSign(bank);
         }
     }
 
@@ -66,9 +64,7 @@ namespace LormeTor.Tests
             phone.Tap("[button: تایید اطلاعات]");
             phone.WaitFor("رضا محمدی");
             Assert.Contains("۵,۰۰۰  ريال", phone.Screen);
-            phone.Tap("[button: تایید اطلاعات ]");
-            phone.SignWithSms(bank);
-            phone.WaitFor("با موفقیت انجام شد");
+            phone.ConfirmAndSign(bank);
             Assert.Contains("کارمزد", phone.Screen);
             BalanceIs("82,995,000");
         }
@@ -82,9 +78,7 @@ namespace LormeTor.Tests
             phone.Type("شرح", "شهریه");
             phone.Tap("[button: تایید اطلاعات]");
             phone.WaitFor("حسین");
-            phone.Tap("[button: تایید اطلاعات ]");
-            phone.SignWithSms(bank);
-            phone.WaitFor("با موفقیت انجام شد");
+            phone.ConfirmAndSign(bank);
             BalanceIs("81,995,000");
         }
 
@@ -99,9 +93,7 @@ namespace LormeTor.Tests
             phone.WaitUntil(s => s.Contains("[entry: شماره وام مقصد] 7001") && s.Contains("[entry: مبلغ] 2,500,000") && !s.Contains("(disabled)"), "the prefilled installment");
             phone.Tap("[button: تایید اطلاعات]");
             phone.WaitFor("تایید اطلاعات پرداخت قسط");
-            phone.Tap("[button: تایید اطلاعات ]");
-            phone.SignWithSms(bank);
-            phone.WaitFor("با موفقیت انجام شد");
+            phone.ConfirmAndSign(bank);
             BalanceIs("82,500,000");
             phone.Do("back");
             phone.Tap("[image: vam.png]");
@@ -116,9 +108,7 @@ namespace LormeTor.Tests
             phone.Type("شناسه پرداخت", "125001229");
             phone.Tap("[button: تایید اطلاعات]");
             phone.WaitFor("برق");
-            phone.Tap("[button: تایید اطلاعات ]");
-            phone.SignWithSms(bank);
-            phone.WaitFor("با موفقیت انجام شد");
+            phone.ConfirmAndSign(bank);
             BalanceIs("83,750,000");
         }
 
