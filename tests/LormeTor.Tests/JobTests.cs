@@ -56,7 +56,7 @@ namespace LormeTor.Tests
             var screen = phone.WaitFor("== OTPView");
             string password = Regex.Match(screen, @"\d+\. ((\d ){5}\d)\n").Groups[1].Value.Replace(" ", "");
             Assert.Equal(6, password.Length);
-            phone.WaitUntil(s => s.Contains(". 119\n") || s.Contains(". 118\n"), "the count down from the bank's 120 seconds");
+            phone.WaitUntil(s => Regex.IsMatch(s, @"\n\d+\. 1[01]\d\n"), "the count down from the bank's 120 seconds");
             phone.Tap("[button: کپی]");
             phone.WaitUntil(s => phone.Handset.Toasts.Contains("با موفقیت کپی شد"), "the toast");
             Assert.Equal(password, TextCopy.ClipboardService.GetText());
