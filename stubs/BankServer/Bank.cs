@@ -328,7 +328,7 @@ namespace BankServer
             op.HavalehID = ++lastId;
             op.Date = PersianDate(now);
             op.Time = now.ToString("HH:mm:ss");
-            op.OK = op.Price + op.Karmozd <= op.From.Balance - op.From.Blocked;
+            op.OK = op.Price + op.Karmozd <= Available(op.From).Mojoodi;
             done.Add(op);
             if (!op.OK)
                 return;
