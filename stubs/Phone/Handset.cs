@@ -82,11 +82,22 @@ namespace Phone
                 Xamarin.Forms.Device.Info = new ScreenInfo();
                 Xamarin.Forms.Device.SetIdiom(TargetIdiom.Phone);
                 DependencyService.Register<ISystemResourcesProvider, SystemResources>();
-                MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => alerts.Add(alert));
+                // As on Android, only a page that is on the screen shows its alert.
+                MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
+                {
+                    if (OnScreen(page))
+                        alerts.Add(alert);
+                });
             });
         }
 
         internal bool OnUiThread => Thread.CurrentThread == ui;
+
+        static bool OnScreen(Page page)
+        {
+            var main = Application.Current?.MainPage;
+            return page == main || main?.Navigation.ModalStack.Contains(page) == true || PopupNavigation.PopupStack.Contains(page);
+        }
 
         public void Post(Action action) => queue.Add(action);
 
