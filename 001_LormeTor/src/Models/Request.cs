@@ -50,11 +50,15 @@ namespace LormeTor.Models
             string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
 
             var stringChars = new char[64];
-            var random = new Random();
+            var random = System.Security.Cryptography.RandomNumberGenerator.Create();
+            var one = new byte[1];
 
             for (int i = 0; i < stringChars.Length; i++)
             {
-                stringChars[i] = chars[random.Next(chars.Length)];
+                // Bytes past the last whole multiple of chars.Length are drawn again, so every
+                // character is equally likely.
+                do random.GetBytes(one); while (one[0] >= 256 - 256 % chars.Length);
+                stringChars[i] = chars[one[0] % chars.Length];
             }
             return new String(stringChars);
         }
