@@ -23,10 +23,9 @@ namespace LormeTor.App_Code
             // fillDataBody runs after the body object is filled; a field set on req later would
             // not reach the server.
             s.fillDataBody();
-            // SendMessageAsync returns null on any network or parse failure, so r.GetBodyClass
-            // would then throw NullReferenceException, which this method does not catch.
+            // SendMessageAsync returns null on any network or parse failure; the list is then null.
             var r = await WSHandler.SendMessageAsync(s);
-            List<Hesab> l = r.GetBodyClass<List<Hesab>>(typeof(List<Hesab>));
+            List<Hesab> l = r?.GetBodyClass<List<Hesab>>(typeof(List<Hesab>));
             // Caches the fresh list so other pages can read the accounts without another round
             // trip.
             Session.Storage["HesabList"] = l;
@@ -45,7 +44,7 @@ namespace LormeTor.App_Code
             s.Function = "GetTransHistory";
             s.fillDataBody();
             var r = await WSHandler.SendMessageAsync(s);
-            List<TransHistory> l = r.GetBodyClass<List<TransHistory>>(typeof(List<TransHistory>));
+            List<TransHistory> l = r?.GetBodyClass<List<TransHistory>>(typeof(List<TransHistory>));
             return l;
         }
 

@@ -42,9 +42,9 @@ namespace LormeTor.Content_Pages
             req.Function = "CardListRequest";
             req.fillDataBody();
             Response resp = await WSHandler.SendMessageAsync(req);
-            var hlist = resp.GetBodyClass<List<Hesab>>(typeof(List<Hesab>));
+            var hlist = resp?.GetBodyClass<List<Hesab>>(typeof(List<Hesab>));
             // Only entries with a card number above zero are listed as cards.
-            var hlist1 = hlist.Where(a => a.CardNumber > 0).ToList();
+            var hlist1 = hlist?.Where(a => a.CardNumber > 0).ToList();
             if (hlist1 != null && hlist1.Count > 0)
             {
                 this.tlist.ItemsSource = hlist1;
@@ -108,10 +108,10 @@ namespace LormeTor.Content_Pages
             // If the call neither errors nor returns "OK", the result page shows no rows and keeps
             // white colours.
             Response res = await Functions.DisableCard(CardDis, Status);
-            if (res.Error)
+            if (res?.Error != false)
             {
                 dictionary.Add("مشکل در انجام عملیات", "");
-                dictionary.Add("خطا ", res.UserError);
+                dictionary.Add("خطا ", res?.UserError ?? "بروز خطا در انجام عملیات");
                 bc = Color.LightPink;
                 fg = Color.DarkRed;
             }
@@ -141,12 +141,12 @@ namespace LormeTor.Content_Pages
             Hesab h = (sender as Button).CommandParameter as Hesab;
             CardDis = ((sender as Button).CommandParameter as Hesab).CardNumber.ToString();
             Response res = await Functions.OTPPin2Request(CardDis, h.HesabID , h.HesabType);
-            if (res.Error)
+            if (res?.Error != false)
             {
                 // Both branches remove the busy popup before showing anything else, so it never
                 // stays over the alert or the sign page.
                 await Navigation.PopAllPopupAsync();
-                await DisplayAlert("خطا", res.UserError, "OK");
+                await DisplayAlert("خطا", res?.UserError ?? "بروز خطا در انجام عملیات", "OK");
             }
             else
             {

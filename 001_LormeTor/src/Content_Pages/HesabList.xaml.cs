@@ -41,7 +41,9 @@ namespace LormeTor.Content_Pages
 
 	        var Response = await WSHandler.SendMessageAsync<HesabListRequest>(req);
 
-	        var Alist = Response.GetBodyClass<List<Hesab>>(typeof(List<Hesab>));
+	        var Alist = Response?.GetBodyClass<List<Hesab>>(typeof(List<Hesab>));
+	        if (Alist == null)
+	            await DisplayAlert("خطا", Response?.UserError ?? "بروز خطا در انجام عملیات", "OK");
 
             tlist.ItemsSource = Alist;
 	        // The same list goes into Session so other pages can read the accounts without asking

@@ -36,14 +36,14 @@ namespace LormeTor.Content_Pages {
 			// Called after HesabID and HesabType are set on the body, so the request carries them.
 			request.fillDataBody();
 			var response = await global::LormeTor.App_Code.WSHandler.SendMessageAsync<global::LormeTor.Models.GardeshListRequest>(request);
-			global::System.Collections.Generic.List<global::LormeTor.Models.Gardesh> items = response.GetBodyClass<global::System.Collections.Generic.List<global::LormeTor.Models.Gardesh>>(typeof(global::System.Collections.Generic.List<global::LormeTor.Models.Gardesh>));
+			// A failed request leaves the list empty.
+			global::System.Collections.Generic.List<global::LormeTor.Models.Gardesh> items = response?.GetBodyClass<global::System.Collections.Generic.List<global::LormeTor.Models.Gardesh>>(typeof(global::System.Collections.Generic.List<global::LormeTor.Models.Gardesh>)) ?? new global::System.Collections.Generic.List<global::LormeTor.Models.Gardesh>();
 			foreach (global::LormeTor.Models.Gardesh item in items) {
-				// Each of these four strings must be non-null, or Trim throws and the list is left
-				// unchanged.
-				item.Date = item.Date.Trim();
-				item.Time = item.Time.Trim();
-				item.OperationTypeName = item.OperationTypeName.Trim();
-				item.Description = item.Description.Trim();
+				// A missing string stays null.
+				item.Date = item.Date?.Trim();
+				item.Time = item.Time?.Trim();
+				item.OperationTypeName = item.OperationTypeName?.Trim();
+				item.Description = item.Description?.Trim();
 			}
 			tlist.ItemsSource = items;
 		}
