@@ -32,7 +32,8 @@ namespace LormeTor.Content_Pages
             ((Button)sender).Text = "در حال پردازش";
 
             if (txtUserCode?.Text?.Length >= 1
-                  && txtPass?.Text?.Length >= 2)
+                  && txtPass?.Text?.Length >= 2
+                  && long.TryParse(LormeTor.App_Code.General.changeNumbersToEnglish(txtUserCode.Text), out _))
             {
                 LoginRequest LoginRequest = new LoginRequest();
                 Models.Request<LoginRequest> request = new Models.Request<LoginRequest>(LoginRequest);
