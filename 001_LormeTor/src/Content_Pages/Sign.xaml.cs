@@ -47,8 +47,8 @@ namespace LormeTor.Content_Pages
         public async void Getdata(long id)
         {
             var resp=await App_Code.Functions.GetSignInfo(id);
-            lblDetail.Text = resp.jsonObject["Description"];
-            SignType = resp.jsonObject["SignType"];
+            lblDetail.Text = resp?.jsonObject["Description"];
+            SignType = resp?.jsonObject["SignType"];
         }
 
         private async void btnOK_Clicked(object sender, EventArgs e)
@@ -61,9 +61,13 @@ namespace LormeTor.Content_Pages
             (sender as Button).IsEnabled = false;
             (sender as Button).Text = "... در حال پردازش ...";
             var resp = await App_Code.Functions.SetSign(SignID, txtSignCode.Text);
-            // Any response whose Error is not exactly false goes to the error branch.
+            // Any response whose Error is not exactly false goes to the error branch, and the code
+            // can be entered again.
             if (resp?.Error != false) {
-                await DisplayAlert("خطا", resp.UserError, "OK");
+                await DisplayAlert("خطا", resp?.UserError ?? "بروز خطا در انجام عملیات", "OK");
+                (sender as Button).IsEnabled = true;
+                (sender as Button).Text = "تایید اطلاعات";
+                return;
             }
             else {
                 if (SignType == "OTP_PASS_2") {
