@@ -91,14 +91,14 @@ namespace LormeTor.Content_Pages
             (sender as Button).Text = "..در حال پردازش..";
             // An ID shorter than two characters or with non-numeric text is rejected before Ghabz
             // parses it.
-            if ((shenase?.Text?.Length ?? 0) < 2 || !App_Code.General.isNumeric(shenase.Text))
+            if ((shenase?.Text?.Length ?? 0) < 2 || !App_Code.General.isNumeric(shenase.Text) || !long.TryParse(shenase.Text, out _))
             {
                 await this.DisplayAlert("خطا", "شناسه قبض وارد کنید", "OK");
                 (sender as Button).IsEnabled = true;
                 (sender as Button).Text = "تایید اطلاعات";
                 return;
             }
-            if ((PayShenase?.Text?.Length ?? 0) < 2 || !App_Code.General.isNumeric(PayShenase.Text))
+            if ((PayShenase?.Text?.Length ?? 0) < 2 || !App_Code.General.isNumeric(PayShenase.Text) || !long.TryParse(PayShenase.Text, out _))
             {
                 await this.DisplayAlert("خطا", "شناسه پرداخت صحیح نیست", "OK");
                 (sender as Button).IsEnabled = true;
@@ -123,6 +123,13 @@ namespace LormeTor.Content_Pages
             // The Hesab, Ghabz and note are kept on the page so the modal's confirm handler can
             // use them later.
             GHesab = HesabFrom.SelectedItem as Hesab;
+            if (GHesab == null)
+            {
+                await this.DisplayAlert("خطا", "حساب مبدا را انتخاب کنید", "OK");
+                (sender as Button).IsEnabled = true;
+                (sender as Button).Text = "تایید اطلاعات";
+                return;
+            }
             GGhabz = G;
             GDescription = Description.Text;
             dict.Add("حساب مبدا", GHesab.HesabID.ToString());
@@ -151,7 +158,7 @@ namespace LormeTor.Content_Pages
             (sender as Button).IsEnabled = false;
             (sender as Button).Text = "..در حال پردازش..";
             // A second tap on the modal button returns here, so only one payment request is sent
-            // per visit to this page.
+            // at a time; a failed one gives both buttons back for another try.
             if (!btnOK.IsEnabled) return;
             btnOK.IsEnabled = false;
 
@@ -164,6 +171,9 @@ namespace LormeTor.Content_Pages
                     await DisplayAlert("خطا", result.UserError, "OK");
                 else
                     await DisplayAlert("خطا", "بروز خطا در انجام عملیات", "OK");
+                btnOK.IsEnabled = true;
+                (sender as Button).IsEnabled = true;
+                (sender as Button).Text = "تایید اطلاعات ";
             }
             else
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
@@ -45,14 +46,14 @@ namespace LormeTor.Content_Pages
 
             // The amount may contain the thousands commas added by TyRpe_TextChanged, so commas
             // are allowed here and stripped before parsing.
-            if ((Price?.Text?.Length ?? 0) < 1 || !App_Code.General.isNumeric(Price.Text, ','))
+            if ((Price?.Text?.Length ?? 0) < 1 || !App_Code.General.isNumeric(Price.Text, ',') || !long.TryParse(Price.Text.Replace(",", ""), out _))
             {
                 await DisplayAlert("خطا", "مبلغ را صحیح وارد کنید", "OK");
                 (sender as Button).IsEnabled = true;
                 (sender as Button).Text = "تایید اطلاعات";
                 return;
             }
-            if ((hesabDest?.Text?.Length ?? 0) < 2 || !App_Code.General.isNumeric(hesabDest.Text))
+            if ((hesabDest?.Text?.Length ?? 0) < 2 || !App_Code.General.isNumeric(hesabDest.Text) || !long.TryParse(hesabDest.Text, out _))
             {
                 await DisplayAlert("خطا", "شما حساب مقصد صحیح نیست", "OK");
                 (sender as Button).IsEnabled = true;
@@ -73,14 +74,20 @@ namespace LormeTor.Content_Pages
             List<View> li = new List<View>();
 
             var GHesabDest = long.Parse(hesabDest.Text);
-            // Parsing happens after the numeric check. A value too large for a long can still
-            // throw here, and nothing catches it.
+            // Parsing happens after the checks above, which refuse a value that is no long.
             var GPrice = long.Parse(Price.Text.Replace(",", ""));
 
             // These values are stored on the page because BtnOK_Clicked runs later from the
             // confirmation page and reads them from here.
             this.GHesabDest = GHesabDest;
             GHesab = HesabFrom.SelectedItem as Models.Hesab;
+            if (GHesab == null)
+            {
+                await DisplayAlert("خطا", "حساب مبدا را انتخاب کنید", "OK");
+                (sender as Button).IsEnabled = true;
+                (sender as Button).Text = "تایید اطلاعات";
+                return;
+            }
             this.GPrice = GPrice;
             GDescription = Description.Text;
             // Started here without awaiting, so the transfer check runs while the recipient name
@@ -89,16 +96,16 @@ namespace LormeTor.Content_Pages
             var nameG = await App_Code.Functions.GetHesabName(GHesabDest, GPrice);
             var res = nameG;
 
-            // Any name of one character or less counts as not found, and the user is told the
-            // account number is not valid.
-            if (res.Error == false && (((res?.jsonObject)?["Name"])?.ToString()?.Trim()?.Length ?? 0) > 1)
+            // A missing name, or one of one character or less, counts as not found, and the user
+            // is told the account number is not valid.
+            if (res?.Error == false && res.jsonObject.ContainsKey("Name") && (((string)res.jsonObject["Name"])?.Trim()?.Length ?? 0) > 1)
             {
               Models.Response res2 =  await lc;
 
-                if (res2.Error)
+                if (res2?.Error != false)
                 {
                     li.Add(btnBack);
-                    dic.Add("خطا ", res2.UserError);
+                    dic.Add("خطا ", res2?.UserError ?? "بروز خطا در انجام عملیات");
                     ConfirmData confirmData = new ConfirmData(" تایید اطلاعات حواله", dic, Color.LightPink, Color.DarkRed, li, false, false);
 
                     await Navigation.PushModalAsync(confirmData);
@@ -172,8 +179,15 @@ namespace LormeTor.Content_Pages
             }
 
 
-            // Signing reads SignID from the transfer response without checking the response's
-            // Error flag.
+            // Signing reads SignID from the transfer response; a failed request shows its error
+            // and the confirmation can be tried again.
+            if (res?.Error != false)
+            {
+                await DisplayAlert("خطا", res?.UserError ?? "بروز خطا در انجام عملیات", "OK");
+                (sender as Button).IsEnabled = true;
+                (sender as Button).Text = "تایید اطلاعات ";
+                return;
+            }
             await Navigation.PushModalAsync(new Sign("حواله داخلی",res.jsonObject["SignID"], false));
 
         }
@@ -189,10 +203,10 @@ namespace LormeTor.Content_Pages
 
             // Formatting starts only past three characters. For example, "12345" is shown as
             // "12,345". Setting Text fires this handler again with the formatted text, which
-            // parses back to the same value.
-            if (e.NewTextValue.Length > 3)
+            // parses back to the same value. Text that is no whole number stays as typed.
+            if (e.NewTextValue.Length > 3 && long.TryParse(e.NewTextValue.Replace(",", ""), out long price))
             {
-                (sender as Entry).Text = Convert.ToInt64(e.NewTextValue.Replace(",", "")).ToString("N0");
+                (sender as Entry).Text = price.ToString("N0", CultureInfo.InvariantCulture);
             }
         }
 
@@ -202,8 +216,8 @@ namespace LormeTor.Content_Pages
 
             FG2.IsVisible = true;
             cpl.IsVisible = false;
-            // Any failure while loading favourites is ignored, and the loading icon is always
-            // swapped back afterward.
+            // A failure while loading favourites is told to the user, and the loading icon is
+            // always swapped back afterward.
             try
             {
                 var GPopup = await App_Code.Functions.getFavList("LOCAL");
@@ -218,7 +232,7 @@ namespace LormeTor.Content_Pages
             }
             catch (Exception)
             {
-
+                await DisplayAlert("خطا", "بروز خطا در انجام عملیات", "OK");
             }
             FG2.IsVisible = false;
             cpl.IsVisible = true;

@@ -5,6 +5,7 @@ using LormeTor.Popup_Pages;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Timers;
 using Xamarin.Forms;
@@ -60,11 +61,11 @@ namespace LormeTor.Content_Pages
         {
             // Only values longer than three characters are regrouped. Setting Text raises this
             // handler again with the formatted value, for example "12345" becoming "12,345".
-            // Commas are stripped before parsing so the new text stays numeric, but any other
-            // non-digit makes Convert.ToInt64 throw.
-            if (e.NewTextValue.Length > 3)
+            // Commas are stripped before parsing so the new text stays numeric; any other
+            // non-digit leaves the text as typed, for the amount check to refuse.
+            if (e.NewTextValue.Length > 3 && long.TryParse(e.NewTextValue.Replace(",", ""), out long price))
             {
-                (sender as Entry).Text = Convert.ToInt64(e.NewTextValue.Replace(",", "")).ToString("N0");
+                (sender as Entry).Text = price.ToString("N0", CultureInfo.InvariantCulture);
             }
 
         }
@@ -135,7 +136,7 @@ namespace LormeTor.Content_Pages
 
 
 
-            if ((Price?.Text?.Length ?? 0) < 1 || !General.isNumeric(Price.Text, ','))
+            if ((Price?.Text?.Length ?? 0) < 1 || !General.isNumeric(Price.Text, ',') || !long.TryParse(Price.Text.Replace(",", ""), out _))
             {
                 await DisplayAlert("خطا", "مبلغ را صحیح وارد کنید", "OK");
                 (sender as Button).IsEnabled = true;
@@ -143,9 +144,9 @@ namespace LormeTor.Content_Pages
                 return;
             }
 
-            // The check allows at least 16 characters made of digits and hyphens. This matches a
-            // 16-digit card typed with or without separators.
-            if ((hesabDest?.Text?.Length ?? 0) < 16 || !General.isNumeric(hesabDest.Text, '-'))
+            // The check asks for at least 16 digits, hyphens aside. This matches a 16-digit card
+            // typed with or without separators.
+            if ((hesabDest?.Text?.Replace("-", "").Length ?? 0) < 16 || !General.isNumeric(hesabDest.Text, '-'))
             {
                 await DisplayAlert("خطا", "شماره حساب مقصد صحیح نیست", "OK");
                 (sender as Button).IsEnabled = true;
@@ -164,6 +165,13 @@ namespace LormeTor.Content_Pages
 
             GCardNumber = hesabDest.Text.Replace("-", "");
             GHesab = HesabFrom.SelectedItem as Hesab;
+            if (GHesab == null)
+            {
+                await DisplayAlert("خطا", "حساب مبدا را انتخاب کنید", "OK");
+                (sender as Button).IsEnabled = true;
+                (sender as Button).Text = "تایید اطلاعات";
+                return;
+            }
             GPrice = long.Parse(Price.Text.Replace(",", ""));
             GKhales = GPrice;
             // A destination card whose prefix matches the stored PIN_NO_KARMOZD value gets a zero
@@ -182,16 +190,16 @@ namespace LormeTor.Content_Pages
             var AddHavelehR = Functions.CardHavalehCheck(GCardNumber,GHesab.HesabID,GHesab.HesabType, GPrice);
             var res = await Functions.GetCardName(hesabDest.Text.Replace("-", ""), long.Parse(Price.Text.Replace(",", "")), GHesab.HesabID, GHesab.HesabType);
 
-            // A card name of one character or less, or a missing response, counts as an invalid
-            // card.
-            if (res?.jsonObject["CardName"]?.ToString()?.Length > 1)
+            // A card name of one character or less, a missing name or a missing response counts
+            // as an invalid card.
+            if (res?.jsonObject.ContainsKey("CardName") == true && ((string)res.jsonObject["CardName"])?.Length > 1)
             {
 
                 var AddHavelehRes = await AddHavelehR;
-                if(AddHavelehRes.Error)
+                if(AddHavelehRes?.Error != false)
                 {
                     Btns.Add(btnBack);
-                    DicContent.Add("خطا ", AddHavelehRes.UserError);
+                    DicContent.Add("خطا ", AddHavelehRes?.UserError ?? "بروز خطا در انجام عملیات");
                     await Navigation.PushModalAsync(new ConfirmData("تایید اطلاعات کارت به کارت", DicContent, Color.LightPink, Color.DarkRed, Btns));
                     (sender as Button).IsEnabled = true;
                     (sender as Button).Text = "تایید اطلاعات";
@@ -271,13 +279,20 @@ namespace LormeTor.Content_Pages
                 await trFavAdd;
             }
 
-            // The signing page needs the SignID value from the request response. A response
-            // without it makes the cast fail.
+            // The signing page needs the SignID value from the request response; a failed request
+            // shows its error and the confirmation can be tried again.
+            if (Signres?.Error != false)
+            {
+                await DisplayAlert("خطا", Signres?.UserError ?? "بروز خطا در انجام عملیات", "OK");
+                (sender as Button).IsEnabled = true;
+                (sender as Button).Text = "تایید اطلاعات ";
+                return;
+            }
             await Navigation.PushModalAsync(new Sign($"حواله کارت به کارت", (long)Signres.jsonObject["SignID"]));
         }
 
         /// <summary>
-        /// The loading image replaces the card icon while favourites load. Errors are swallowed so
+        /// The loading image replaces the card icon while favourites load. An error is shown and
         /// the icon is always restored.
         /// </summary>
         async private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
@@ -301,8 +316,7 @@ namespace LormeTor.Content_Pages
             }
             catch
             {
-
-
+                await DisplayAlert("خطا", "بروز خطا در انجام عملیات", "OK");
             }
 
             FG2.IsVisible = false;

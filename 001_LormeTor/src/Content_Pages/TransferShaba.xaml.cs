@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Json;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -79,7 +80,7 @@ namespace LormeTor.Content_Pages
                 await Navigation.PushPopupAsync(new PopupFavHesabList(HesabDest, FavList , L  ));
 
             }
-            catch { }
+            catch { await DisplayAlert("خطا", "بروز خطا در انجام عملیات", "OK"); }
 
             FG2.IsVisible = false;
             cpl.IsVisible = true;
@@ -94,7 +95,7 @@ namespace LormeTor.Content_Pages
 
             (sender as Button).Text = "..در حال پردازش..";
 
-            if ((this.Price?.Text?.Length ?? 0) < 1 || !General.isNumeric(this.Price.Text, ','))
+            if ((this.Price?.Text?.Length ?? 0) < 1 || !General.isNumeric(this.Price.Text, ',') || !long.TryParse(this.Price.Text.Replace(",", ""), out _))
             {
                 await DisplayAlert("خطا", "مبلغ را صحیح وارد کنید", "OK");
                 (sender as Button).IsEnabled = true;
@@ -117,7 +118,7 @@ namespace LormeTor.Content_Pages
                 return;
             }
 
-            if (Description.Text?.Length < 2)
+            if ((Description.Text?.Length ?? 0) < 2)
             {
                 await DisplayAlert("خطا", "لطفا شرح را وارد کنید", "OK");
                 (sender as Button).IsEnabled = true;
@@ -147,6 +148,13 @@ namespace LormeTor.Content_Pages
             GFirstName = "";
             GLastName = "";
             GHesab = (HesabFrom.SelectedItem as Hesab);
+            if (GHesab == null)
+            {
+                await DisplayAlert("خطا", "حساب مبدا را انتخاب کنید", "OK");
+                (sender as Button).IsEnabled = true;
+                (sender as Button).Text = "تایید اطلاعات";
+                return;
+            }
             GPrice = Price;
             GDescription = Description.Text ?? "";
 
@@ -161,9 +169,9 @@ namespace LormeTor.Content_Pages
 
             Response R = await Functions.GetCardName(GShaba, GPrice, GHesab.HesabID, GHesab.HesabType);
 
-            if (R.Error)
+            if (R?.Error != false)
             {
-                await this.DisplayAlert("خطا", R.UserError, "OK");
+                await this.DisplayAlert("خطا", R?.UserError ?? "بروز خطا در انجام عملیات", "OK");
                 (sender as Button).IsEnabled = true;
                 (sender as Button).Text = "تایید اطلاعات";
 
@@ -187,10 +195,10 @@ namespace LormeTor.Content_Pages
             {
                Response R2 = await tsk;
 
-                if (R2.Error)
+                if (R2?.Error != false)
                 {
                     bt.Add(btnBack);
-                    L.Add("خطا ", R2.UserError);
+                    L.Add("خطا ", R2?.UserError ?? "بروز خطا در انجام عملیات");
 
                     w = new ConfirmData("تایید اطلاعات حواله به سایر بانکها", L, Color.LightPink, Color.DarkRed, bt , false , false , null , false);
                 } else
@@ -261,6 +269,13 @@ namespace LormeTor.Content_Pages
             Response R = await Functions.SetShabaHavalehRequest(GShaba, GFirstName, GLastName, GHesab.HesabID, GHesab.HesabType, GPrice, GDescription);
             if (AddFav) await task;
 
+            if (R?.Error != false)
+            {
+                await DisplayAlert("خطا", R?.UserError ?? "بروز خطا در انجام عملیات", "OK");
+                (sender as Button).IsEnabled = true;
+                (sender as Button).Text = "تایید اطلاعات ";
+                return;
+            }
             await Navigation.PushModalAsync(new Sign("حواله به سایر بانکها", (long)R.jsonObject["SignID"] , false ));
 
 
@@ -279,10 +294,11 @@ namespace LormeTor.Content_Pages
 
             // Once the amount has more than three characters it is rewritten with group
             // separators, e.g. "12345" becomes "12,345". Setting Text raises this event again, but
-            // the rewritten value formats to itself, so it stops there.
-            if (e.NewTextValue.Length > 3)
+            // the rewritten value formats to itself, so it stops there. Text that is no whole
+            // number stays as typed, for the amount check to refuse.
+            if (e.NewTextValue.Length > 3 && long.TryParse(e.NewTextValue.Replace(",", ""), out long price))
             {
-                (sender as Entry).Text = Convert.ToInt64(e.NewTextValue.Replace(",", "")).ToString("N0");
+                (sender as Entry).Text = price.ToString("N0", CultureInfo.InvariantCulture);
             }
            
         }

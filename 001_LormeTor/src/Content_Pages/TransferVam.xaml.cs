@@ -1,6 +1,7 @@
 using LormeTor.App_Code;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Json;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -17,15 +18,15 @@ namespace LormeTor.Content_Pages
             LoadHesab();
         }
         /// <summary>
-        /// Pre-fills the loan number and the amount, with the amount grouped by the current
-        /// culture, for example 1500000 shown as "1,500,000".
+        /// Pre-fills the loan number and the amount, with the amount grouped by commas, for
+        /// example 1500000 shown as "1,500,000".
         /// </summary>
         public TransferVam(long vamid, long price)
         {
             InitializeComponent();
             LoadHesab();
             hesabDest.Text = vamid.ToString();
-            Price.Text = price.ToString("N0");
+            Price.Text = price.ToString("N0", CultureInfo.InvariantCulture);
         }
         public long GVamIDDest { get; private set; }
         public Models.Hesab GHesab { get; private set; }
@@ -60,14 +61,14 @@ namespace LormeTor.Content_Pages
             btn.IsEnabled = false; btn.Text = "..در حال پردازش..";
             // Commas are allowed here because the amount field shows grouped digits; they are
             // removed before parsing below.
-            if (Price.Text ==null || Price.Text.Length <1 || !App_Code.General.isNumeric(Price.Text, ','))
+            if (Price.Text ==null || Price.Text.Length <1 || !App_Code.General.isNumeric(Price.Text, ',') || !long.TryParse(Price.Text.Replace(",", ""), out _))
             {
                 await DisplayAlert("خطا", "مبلغ را صحیح وارد کنید", "OK");
                 btn.IsEnabled = true; btn.Text = "تایید اطلاعات";
                 return;
             }
-            // The loan number must have at least two characters and be numeric.
-            if (hesabDest.Text.Length < 2 || !App_Code.General.isNumeric(hesabDest.Text))
+            // The loan number must have at least two characters and be a number.
+            if ((hesabDest.Text?.Length ?? 0) < 2 || !App_Code.General.isNumeric(hesabDest.Text) || !long.TryParse(hesabDest.Text, out _))
             {
                 await DisplayAlert("خطا", "شما حساب مقصد صحیح نیست", "OK");
                 btn.IsEnabled = true; btn.Text = "تایید اطلاعات";
@@ -92,18 +93,25 @@ namespace LormeTor.Content_Pages
             // before the confirm page with the Yes button is shown.
             GVamIDDest = long.Parse(hesabDest.Text);
             GHesab = HesabFrom.SelectedItem as Models.Hesab;
+            if (GHesab == null)
+            {
+                await DisplayAlert("خطا", "حساب مبدا را انتخاب کنید", "OK");
+                btn.IsEnabled = true; btn.Text = "تایید اطلاعات";
+                return;
+            }
             GPrice = long.Parse(this.Price.Text.Replace(",", ""));
             GDescription = Description.Text;
             // Started before the name lookup and awaited only after it succeeds, so both server
             // calls run at the same time.
             Task<Models.Response> Check = App_Code.Functions.VamHavalehCheck(GVamIDDest, GHesab.HesabID, GHesab.HesabType, GPrice);
             Models.Response Response = await App_Code.Functions.GetVamName(VamIDDest, PriceValue);
-            // Reads "Name" as text; a missing, empty or single-character name is treated like an
-            // error, so the check call still running is never awaited on this path.
-            if (Response.Error || ((((object)(Response.jsonObject as JsonValue)["Name"])?.ToString()?.Trim()?.Length ?? 0) <= 1))
+            // Reads "Name" as text; a missing response, or a missing, empty or single-character
+            // name is treated like an error, so the check call still running is never awaited on
+            // this path.
+            if (Response?.Error != false || !Response.jsonObject.ContainsKey("Name") || ((((string)Response.jsonObject["Name"])?.Trim()?.Length ?? 0) <= 1))
             {
                 items.Add(Cancel);
-                parameters.Add("خطا ", Response.UserError);
+                parameters.Add("خطا ", Response?.UserError ?? "بروز خطا در انجام عملیات");
                 await Navigation.PushModalAsync(new Content_Pages.ConfirmData(" تایید اطلاعات پرداخت قسط", parameters, Color.LightPink, Color.DarkRed, items, false));
                 btn.IsEnabled = true; btn.Text = "تایید اطلاعات";
                 return;
@@ -111,10 +119,10 @@ namespace LormeTor.Content_Pages
             else
             {
                 Models.Response Response2 =await Check;
-                if (Response2.Error)
+                if (Response2?.Error != false)
                 {
                     items.Add(Cancel);
-                    parameters.Add("خطا ", Response2.UserError);
+                    parameters.Add("خطا ", Response2?.UserError ?? "بروز خطا در انجام عملیات");
                     await Navigation.PushModalAsync(new Content_Pages.ConfirmData(" تایید اطلاعات پرداخت قسط", parameters, Color.LightPink, Color.DarkRed, items, false));
                     btn.IsEnabled = true; btn.Text = "تایید اطلاعات";
                     return;
@@ -137,12 +145,13 @@ namespace LormeTor.Content_Pages
 
         void TyRpe_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // Grouping starts at four characters, for example "12345" becomes "12,345" under a
-            // comma-grouping culture. Setting Text fires this handler again with the formatted
-            // value, so commas are stripped before converting.
-            if (e.NewTextValue.Length > 3)
+            // Grouping starts at four characters, for example "12345" becomes "12,345", whatever
+            // the device's culture. Setting Text fires this handler again with the formatted
+            // value, so commas are stripped before converting; text that is no whole number
+            // stays as typed.
+            if (e.NewTextValue.Length > 3 && long.TryParse(e.NewTextValue.Replace(",", ""), out long price))
             {
-                (sender as Entry).Text = Convert.ToInt64(e.NewTextValue.Replace(",", "")).ToString("N0");
+                (sender as Entry).Text = price.ToString("N0", CultureInfo.InvariantCulture);
             }
         }
         async void BtnOK_Clicked(object sender, EventArgs e)
@@ -153,7 +162,15 @@ namespace LormeTor.Content_Pages
             var Response = await
             App_Code.Functions.SetVamHavalehRequest((GVamIDDest), GHesab.HesabID, GHesab.HesabType, GPrice, GDescription);
 
-            // Reads "SignID" from the response and opens the signing step with it.
+            // Reads "SignID" from the response and opens the signing step with it; a failed request
+            // shows its error and the confirmation can be tried again.
+            if (Response?.Error != false)
+            {
+                await DisplayAlert("خطا", Response?.UserError ?? "بروز خطا در انجام عملیات", "OK");
+                (sender as Button).IsEnabled = true;
+                (sender as Button).Text = "تایید اطلاعات ";
+                return;
+            }
             await Navigation.PushModalAsync(new Sign("پرداخت قسط",(long) (Response.jsonObject as JsonValue)["SignID"], false));
         }
         async void Button_Clicked(object sender, EventArgs e)

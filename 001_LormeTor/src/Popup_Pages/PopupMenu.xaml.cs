@@ -40,7 +40,8 @@ namespace LormeTor.Popup_Pages
 
         private void btn3_Clicked(object sender, EventArgs e)
         {
-            entry.Text = "123";
+            if (entry != null)
+                entry.Text = "123";
         }
     }
 }
