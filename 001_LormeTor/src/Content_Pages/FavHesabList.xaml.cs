@@ -17,8 +17,7 @@ namespace LormeTor.Content_Pages
             InitializeComponent();
             FillTypePicker();
             // A pull-to-refresh reuses the picker handler, so it reloads whatever type is
-            // currently selected; with nothing picked it returns early and the spinner is left
-            // running.
+            // currently selected; with nothing picked it only ends the refresh.
             tlist.Refreshing += Type_SelectedIndexChanged;
         }
 
@@ -54,7 +53,10 @@ namespace LormeTor.Content_Pages
         private void Type_SelectedIndexChanged(object sender, EventArgs e)
         {
             if (Type.SelectedIndex < 0)
+            {
+                tlist.EndRefresh();
                 return;
+            }
             switch (Type.SelectedIndex)
             {
                 case 0:{ GTYPE = "LOCAL";break;}
@@ -73,7 +75,7 @@ namespace LormeTor.Content_Pages
             // The row's own type is overwritten with the page's current type before deleting.
             vf.Type = GTYPE;
             var resp = await Functions.DeleteFavHesab(vf.Type,vf.HesabID);
-            if (resp.Error)
+            if (resp?.Error != false)
             {
                 await DisplayAlert("خطا", "خطا در انجام عملیات", "OK");
             }

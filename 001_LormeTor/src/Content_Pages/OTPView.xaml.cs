@@ -30,15 +30,13 @@ namespace LormeTor.Content_Pages
                         timeout--;
                         lblTimer.Text = timeout.ToString();
                     }
-                    // Returning true keeps the timer firing each second; the check above holds the
-                    // count at zero.
-                    return true;
+                    // The timer fires each second until the count reaches zero.
+                    return timeout > 0;
                 });
             }
             catch
             {
-
-
+                Device.BeginInvokeOnMainThread(async () => await DisplayAlert("خطا", "بروز خطا در انجام عملیات", "OK"));
             }
         }
 

@@ -85,7 +85,7 @@ namespace LormeTor.Models
             if (cul > 9) cul = 0;
             if (cul != Convert.ToInt32(pay_r[1].ToString())) { errorMessage = "شناسه پرداخت صحیح نیست"; return false; };
             //  ------------------ Sum of All
-            for (int i = 0; pa[i] == '0'; pa = pa.Remove(0, 1)) ;
+            for (int i = 0; i < pa.Length && pa[i] == '0'; pa = pa.Remove(0, 1)) ;
             string total = sh + pa;
             total = General.Reverse(total);
             cul = 0;
