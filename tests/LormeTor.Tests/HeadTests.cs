@@ -62,13 +62,17 @@ namespace LormeTor.Tests
         readonly PhoneDriver phone = new PhoneDriver();
 
         [Fact]
-        public void EmptyPasswordShowsTheAlertAndTheButtonComesBack()
+        public void EmptyPasswordOrANonNumericUserShowsTheAlertAndTheButtonComesBack()
         {
             phone.Type("نام کاربری", "1001");
             phone.Tap("[button: تایید و ورود]");
             phone.WaitFor("== alert: اطلاعات ورودی");
             phone.Tap("[answer: OK]");
             phone.WaitUntil(s => s.Contains("== Login") && s.Contains("[button: ورود]") && !s.Contains("(disabled)"), "the enabled login button");
+            phone.Type("نام کاربری", "1001a");
+            phone.Type("کلمه عبور", "1234");
+            phone.Tap("[button: ورود]");
+            phone.WaitFor("== alert: اطلاعات ورودی");
         }
 
         [Fact]

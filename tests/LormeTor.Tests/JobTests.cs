@@ -119,7 +119,7 @@ namespace LormeTor.Tests
         }
 
         [Fact]
-        public void OnlyTheBanksSmsFillsTheSignCodeAndAWrongCodeShowsTheBanksMessage()
+        public void OnlyTheBanksSmsFillsTheSignCodeAndAWrongCodeOrNoReplyCanBeTriedAgain()
         {
             phone.LogIn();
             phone.Tap("[image: cart.png]");
@@ -130,6 +130,14 @@ namespace LormeTor.Tests
             Assert.DoesNotContain("55555", phone.WaitFor("[entry: کد امضا] 00000"));
             phone.Tap("[button: تایید اطلاعات]");
             phone.WaitFor("کد امضا صحیح نیست");
+            phone.Tap("[answer: OK]");
+            TestBank.Offline();
+            phone.Tap("[button: تایید اطلاعات]");
+            phone.WaitFor("بروز خطا در انجام عملیات");
+            phone.Tap("[answer: OK]");
+            TestBank.Online();
+            phone.SignWithSms(bank);
+            phone.WaitFor("== OTPView");
         }
 
         [Fact]

@@ -82,21 +82,33 @@ namespace LormeTor.Tests
     public static class TestBank
     {
         static Server server;
+        static string address;
+
+        static string FreeAddress()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string free = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+            probe.Stop();
+            return free;
+        }
 
         public static Bank Fresh()
         {
             string here = AppDomain.CurrentDomain.BaseDirectory;
             if (server == null)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                string address = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-                probe.Stop();
+                address = FreeAddress();
                 server = new Server(null, address, Path.Combine(here, "bank-key.xml"));
                 server.Start();
-                Environment.SetEnvironmentVariable("LORMETOR_SERVER", address);
             }
+            Online();
             return server.Bank = new Bank(Path.Combine(here, "bank.json")) { Out = TextWriter.Null };
         }
+
+        /// <summary>Points the app at a port where nothing listens, as a phone out of reach of the bank.</summary>
+        public static void Offline() => Environment.SetEnvironmentVariable("LORMETOR_SERVER", FreeAddress());
+
+        public static void Online() => Environment.SetEnvironmentVariable("LORMETOR_SERVER", address);
     }
 }
